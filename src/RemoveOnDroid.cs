@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RemoveOnDroid : MonoBehaviour
+{
+    void Start()
+    {
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using GooglePlayGames;
+
+public class Screenshotter : MonoBehaviour {
+
+	public int screenshotResMultiplier = 1;
+	
+	void Update () {
+	
+	}
+}

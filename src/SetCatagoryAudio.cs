@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SetCatagoryAudio : MonoBehaviour
+{
+    public void Click()
+    {
+        AudioController.SetCategoryVolume("Music", 1f);
+    }
+}
