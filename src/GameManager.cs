@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -238,6 +239,27 @@ public class GameManager : MonoBehaviour
         // kits and CurrentChallenge 1 it sits halfway between min and max. A single kit makes the
         // divisor zero.
         challengeMenuScroller.anchoredPosition = new Vector2(Mathf.Lerp(challengeMenuMinPos, challengeMenuMaxPos, (float)CurrentChallenge / (float)(track.challengeKits.Length - 1)), challengeMenuScroller.anchoredPosition.y);
+    }
+
+    /// <summary>
+    /// Opens the screen that ToCharacterSelect or ToChallengeSelect asked for before the reload.
+    /// Waits a frame so UIScreenManager has put up its initial screens first.
+    /// </summary>
+    private IEnumerator Start()
+    {
+        yield return null;
+
+        if (EorScreenCharacterSelect)
+        {
+            player.uiAnim.Play("UI_MainMenu_To_CharacterSelect");
+            EorScreenCharacterSelect = false;
+        }
+
+        if (EorScreenChallengeSelect)
+        {
+            player.uiAnim.Play("UI_MainMenu_To_ChallengeSelect");
+            EorScreenChallengeSelect = false;
+        }
     }
 
     public void StartGame()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BitBenderGames;
 
 /// <summary>
 /// Drives the coin bar toward the next prize box, counting one coin at a time up to

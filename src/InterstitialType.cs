@@ -1,0 +1,7 @@
+/// <summary>
+/// The interstitial placements AdMobWrapper shows.
+/// </summary>
+public enum InterstitialType
+{
+    EndOfRound
+}
