@@ -99,7 +99,7 @@ public static class MainScene
 		GameObject prefab = Host.NewPrefab(name);
 		prefab.AddComponent<PoolableObject>();
 		GameObject ground = Obj("Ground", prefab);
-		Box(ground, new Vector3(length / 2, -0.5f, 0), new Vector3(length, 1, 4));
+		Box(ground, new Vector3(length / 2, -0.6f, 0), new Vector3(length, 1, 4));
 		Art(ground);
 		prefab.AddComponent<FunctionalityLookup>().kit = ground.AddComponent<Kit>();
 		return prefab;
