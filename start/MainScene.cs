@@ -145,13 +145,12 @@ public static class MainScene
 		return prefab;
 	}
 
-	static GameObject CharacterModel(string name, GameObject parent, bool prefab)
+	static Character AddCharacter(GameObject go)
 	{
-		GameObject go = prefab ? Host.NewPrefab(name) : Obj(name, parent);
 		Character character = go.AddComponent<Character>();
 		character.renderer = Art(go);
 		character.meshFilter = go.AddComponent<MeshFilter>();
-		return go;
+		return character;
 	}
 
 	/// <summary>Rows of the character table whose ChallengeUnlocked column is Y, by name.</summary>
@@ -231,11 +230,9 @@ public static class MainScene
 		// Player and its drop shadow.
 		GameObject playerObject = Root("Player");
 		playerObject.transform.position = new Vector3(0, 0.5f, 0);
-		Character playerCharacter = playerObject.AddComponent<Character>();
+		Character playerCharacter = AddCharacter(playerObject);
 		playerCharacter.isPlayer = true;
 		playerCharacter.pfx = true;
-		playerCharacter.renderer = Art(playerObject);
-		playerCharacter.meshFilter = playerObject.AddComponent<MeshFilter>();
 		Box(playerObject, Vector3.zero, new Vector3(0.8f, 0.8f, 0.8f));
 		playerObject.AddComponent<Rigidbody>();
 		BouncyPlayer player = playerObject.AddComponent<BouncyPlayer>();
@@ -469,7 +466,7 @@ public static class MainScene
 		reward.uiNextBitbox = bar;
 		reward.popupWindow = popup;
 		reward.bitboxPrefabs = bar.bitboxArts;
-		reward.placeholderReward = CharacterModel("PlaceholderReward", null, true);
+		reward.placeholderReward = AddCharacter(Host.NewPrefab("PlaceholderReward")).gameObject;
 		GameObject open = screens["BitboxOpen"];
 		reward.rewardContainer = Obj("RewardContainer", open, true);
 		reward.rewardContainer.AddComponent<Animator>();
@@ -494,14 +491,14 @@ public static class MainScene
 		game.challengeWinLabel = Label("ChallengeWinLabel", win);
 		game.challengeEorWin = win.AddComponent<UIEorChallenge>();
 		game.challengeEorWin.rewardNameLabel = Label("ChallengeRewardLabel", win);
-		game.challengeEorWin.characterModel = CharacterModel("ChallengeRewardModel", win, false).GetComponent<Character>();
+		game.challengeEorWin.characterModel = AddCharacter(Obj("ChallengeRewardModel", win));
 		game.challengeClaimButton = Obj("ChallengeClaimButton", win, true);
 		game.challengeOkButton = Obj("ChallengeOkButton", win, true);
 		GameObject fail = screens["EORCFail"];
 		game.challengeFailLabel = Label("ChallengeFailLabel", fail);
 		game.challengeEorFail = fail.AddComponent<UIEorChallenge>();
 		game.challengeEorFail.rewardNameLabel = Label("ChallengeFailRewardLabel", fail);
-		game.challengeEorFail.characterModel = CharacterModel("ChallengeFailRewardModel", fail, false).GetComponent<Character>();
+		game.challengeEorFail.characterModel = AddCharacter(Obj("ChallengeFailRewardModel", fail));
 		GameObject challengeSelect = screens["ChallengeSelect"];
 		Button("ChallengeSelectBack", challengeSelect, () => uiAnim.Play("UI_ChallengeSelect_To_MainMenu")).gameObject.AddComponent<Backbutton>();
 		game.challengeMenuScroller = (RectTransform)Obj("ChallengeScroller", challengeSelect, true).transform;
@@ -543,7 +540,7 @@ public static class MainScene
 		characters.dirtyRaycastLayers = 1 << CharacterSelectLayer;
 		GameObject buttonPrefab = Host.NewPrefab("CharacterButton");
 		buttonPrefab.AddComponent<CharacterButton>();
-		GameObject buttonModel = CharacterModel("Model", buttonPrefab, false);
+		GameObject buttonModel = AddCharacter(Obj("Model", buttonPrefab)).gameObject;
 		buttonModel.layer = CharacterSelectLayer;
 		Box(buttonModel, Vector3.zero, new Vector3(100, 100, 100));
 		characters.buttonPrefab = buttonPrefab;
