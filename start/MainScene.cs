@@ -110,7 +110,7 @@ public static class MainScene
 		GameObject holder = Obj(name, parent);
 		holder.transform.localPosition = new Vector3(x, 0, 0);
 		GameObject body = Obj("Body", holder);
-		Box(body, new Vector3(0, 0.75f, 0), new Vector3(0.4f, 1.5f, 1));
+		Box(body, new Vector3(0, 0.5f, 0), new Vector3(0.4f, 1, 1));
 		Art(body);
 		Hurdle hurdle = body.AddComponent<Hurdle>();
 		hurdle.destructionPFX = pfx;
