@@ -311,13 +311,13 @@ public static class MainScene
 			track.challengeKits[c] = new Track.ChallengeKit { prefab = kit, kitLength = length, rewardCharacter = challengeRewards[c] };
 		}
 
-		// The menu's decoration, removed when the first run starts.
-		GameObject frontend = Root("Frontend");
-		track.frontend = frontend;
-		GameObject sky = Obj("ScrollingSky", frontend);
+		// What the track removes on its first restart, and the backdrop.
+		track.frontend = Root("Frontend");
+		GameObject scenery = Root("Scenery");
+		GameObject sky = Obj("ScrollingSky", scenery);
 		Art(sky);
 		sky.AddComponent<ScrollingUVs>().speed = new Vector2(0.05f, 0);
-		Obj("iOSOnly", frontend).AddComponent<RemoveOnDroid>();
+		Obj("iOSOnly", scenery).AddComponent<RemoveOnDroid>();
 
 		BuildUI(track, player, social, characterTable);
 	}
@@ -556,7 +556,7 @@ public static class MainScene
 		characters.uiCharacterInfo.priceLabel = Label("InfoPriceLabel", info);
 		characters.uiCharacterInfo.stars = Enumerable.Range(1, 5).Select(s => Obj("Star" + s, info, true)).ToArray();
 
-		foreach (string root in new[] { "_Audio", "IAP", "Main Camera", "Player", "PlayerShadow", "Track", "Frontend", "UI" })
+		foreach (string root in new[] { "_Audio", "IAP", "Main Camera", "Player", "PlayerShadow", "Track", "Frontend", "Scenery", "UI" })
 		{
 			Host.SceneRoots.First(r => r.name == root).SetActive(true);
 		}
