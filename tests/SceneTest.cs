@@ -1,6 +1,7 @@
 // Runs the start's scene for a test: a fresh data folder, the engine reset, the scene loaded and
 // three frames run, as `dotnet run --project start` does; the test then types the start's commands.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -27,19 +28,23 @@ public abstract class SceneTest : IDisposable
 		Program.Frames(3);
 	}
 
+	static Dictionary<FieldInfo, object> initialStatics;
+
 	/// <summary>
-	/// The game's statics outlive a scene load, as in Unity; each test starts them anew, as a new
-	/// process would.
+	/// The game's statics outlive a scene load, as in Unity; each test starts them with the values
+	/// that they had before the first test, as a new process would.
 	/// </summary>
 	static void ResetGameStatics()
 	{
-		foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+		if (initialStatics == null)
 		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-			{
-				field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			}
-			type.TypeInitializer?.Invoke(null, null);
+			initialStatics = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+		}
+		foreach (KeyValuePair<FieldInfo, object> field in initialStatics)
+		{
+			field.Key.SetValue(null, field.Value is Array array ? array.Clone() : field.Value);
 		}
 	}
 
