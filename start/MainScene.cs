@@ -476,6 +476,7 @@ public static class MainScene
 		reward.buttonClaimFromEOR = Obj("ClaimFromEORButton", open, true);
 		reward.buttonClaimFromMain = Obj("ClaimFromMainButton", open, true);
 		reward.buttonClaimFromChallenge = Obj("ClaimFromChallengeButton", open, true);
+		reward.buttonClaimFromChallenge.SetActive(false);
 		characters.rewardNameLabel = Label("RewardNameLabel", open);
 		bar.buttonBitboxes = rarities.Select(r => Obj("Buy" + r + "BitboxButton", barObject, true)).ToArray();
 

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.Linq;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : SceneTest
+{
+	static Character PlayerCharacter => GameObject.Find("Player").GetComponent<Character>();
+
+	static bool Active(string name) => GameObject.Find(name);
+
+	/// <summary>Opens character select and drags by dx; waits until the character at the centre is shown.</summary>
+	static void Select(int dx, string name)
+	{
+		Run("press UI Play UI_MainMenu_To_CharacterSelect", "drag CharacterSelectScrollView " + dx);
+		RunUntil(() => PlayerCharacter.Data.name == name, 300);
+	}
+
+	static Character Reward => Program.Find("RewardContainer").GetComponentInChildren<Character>();
+
+	[Fact]
+	public void CharacterSelectShowsTheCentreAndSavesOnlyOwned()
+	{
+		CharacterManager.SetOwned("char_toes");
+		Select(-130, "Frog");
+		Assert.Equal("FROG", Label("InfoNameLabel"));
+		Assert.Equal("COMMON", Label("InfoRarityLabel"));
+		Assert.Equal("$0.99", Label("InfoPriceLabel"));
+		Assert.NotEqual("Frog", GameManager.SelectedCharacter);
+		Assert.False(Active("CoinMultiplierBadge"));
+
+		Run("drag CharacterSelectScrollView -520");
+		RunUntil(() => PlayerCharacter.Data.name == "Toes", 300);
+		Assert.Equal("Toes", GameManager.SelectedCharacter);
+		Assert.Equal("TOES", Label("InfoNameLabel"));
+		Assert.False(Active("InfoPriceLabel"));
+		Assert.True(Active("CoinMultiplierBadge"));
+	}
+
+	[Fact]
+	public void BuyingACharacterNeedsTheInternetAndPayment()
+	{
+		Select(-130, "Frog");
+		Host.Offline = true;
+		Run("press _Game PurchaseCharacter");
+		Assert.Equal("NOT CONNECTED", Label("PopupTitle"));
+		Host.Offline = false;
+		Run("press Popup Okay", "press _Game PurchaseCharacter");
+		Assert.Equal("Purchase was unsuccessful.", Label("PopupMessage"));
+		Assert.False(CharacterManager.IsOwned("char_frog"));
+
+		IAP.answerPaid = true;
+		Run("press Popup Okay", "press _Game PurchaseCharacter");
+		Assert.Equal("Purchase was successful.", Label("PopupMessage"));
+		Assert.True(CharacterManager.IsOwned("char_frog"));
+	}
+
+	[Fact]
+	public void RestorePurchasesShowsAPopup()
+	{
+		Run("press _Game RestorePurchases");
+		Assert.Contains("[store] restore", Output.ToString());
+		Assert.Equal("Restoring purchases was successful.", Label("PopupMessage"));
+	}
+
+	[Fact]
+	public void BitboxFromTheMenuGivesACommonCharacter()
+	{
+		GameManager.Coins = 50;
+		Run("press UI Play UI_MainMenu_To_Bitbox", "press RewardScreen StartReward Common");
+		Assert.Equal(0, GameManager.Coins);
+		Assert.True(ScreenShown("BitboxOpen"));
+		RunUntil(() => Active("ClaimButton"), 400);
+		CharacterManager.CharacterData reward = CharacterManager.GetCharacter(GameManager.SelectedCharacter);
+		Assert.Equal(CharacterManager.Rarity.Common, reward.rarity);
+		Assert.False(reward.defaultUnlocked);
+		Assert.True(CharacterManager.IsOwned(reward.storeID));
+		Assert.Equal(reward, Reward.Data);
+		Assert.Equal(reward.name.ToUpper(), Label("RewardNameLabel"));
+
+		Run("press RewardScreen ClaimFromMain");
+		Assert.True(ScreenShown("MainMenu"));
+		Assert.False(ScreenShown("BitboxOpen"));
+	}
+
+	[Fact]
+	public void BitboxFromTheEndOfRoundAsksThenOpens()
+	{
+		StartEndless();
+		RunUntil(() => ScreenShown("EOR"), 1500);
+		GameManager.Coins = 50;
+		Run("press RewardScreen ConfirmEorBitboxPurchase Common");
+		Assert.Equal("Buy a Common Bitbox for 50 coins?", Label("PopupMessage"));
+		Run("press Popup Yes");
+		Assert.True(ScreenShown("BitboxOpen"));
+		Assert.False(ScreenShown("EOR"));
+		RunUntil(() => Active("ClaimFromEORButton"), 400);
+		Assert.Equal(CharacterManager.Rarity.Common, Reward.Data.rarity);
+		Assert.False(Active("ClaimButton"));
+	}
+
+	[Fact]
+	public void ChallengeRewardBoxShowsItsCharacter()
+	{
+		RunTests.PlayChallenge(1);
+		Run("press UI Play UI_EORCComplete_To_BitboxOpen", "press RewardScreen StartChallengeReward");
+		Assert.False(Active("ClaimFromChallengeButton"), "claim button shown before the box opens");
+		RunUntil(() => Active("ClaimFromChallengeButton"), 400);
+		Assert.Equal("Pirate", Reward.Data.name);
+		Assert.Equal("PIRATE", Label("RewardNameLabel"));
+		Assert.Equal("Pirate", GameManager.SelectedCharacter);
+	}
+
+	[Fact]
+	public void ProgressBarCountsUpTheRunsCoins()
+	{
+		StartEndless();
+		RunTests.Steer(() => GameManager.Coins > 0);
+		RunUntil(() => ScreenShown("EOR"), 1500);
+		List<string> shown = new List<string>();
+		for (int i = 0; i < 300; i++)
+		{
+			Run("frames 1");
+			shown.Add(Label("ProgressValueLabel"));
+		}
+		List<string> counted = Enumerable.Range(0, GameManager.Coins + 1).Select(n => n + "/50").ToList();
+		Assert.Equal(counted, shown.Distinct());
+		Assert.Equal("NEXT COMMON", Label("BitboxTypeLabel"));
+	}
+}
