@@ -203,7 +203,6 @@ namespace UnityEngine
 		internal static void Error(Exception e, string where)
 		{
 			if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-			if (System.Environment.GetEnvironmentVariable("ENGINE_TRACE") == "1") System.Console.WriteLine(e.StackTrace);
 			Debug.LogError(e.GetType().Name + ": " + e.Message.Replace('\n', ' ') + " (in " + where + ")");
 		}
 
