@@ -153,24 +153,10 @@ public static class MainScene
 		return character;
 	}
 
-	/// <summary>Rows of the character table whose ChallengeUnlocked column is Y, by name.</summary>
-	static List<string> ChallengeCharacters(string table)
+	/// <summary>The character table's rows, split into their columns as CharacterManager reads them.</summary>
+	static List<string[]> CharacterRows(string table)
 	{
-		return (from line in table.Split('\n')
-				let values = line.TrimEnd('\r').Split(',')
-				where values.Length > (int)CharacterManager.CharacterDataFields.ChallengeUnlocked && values[(int)CharacterManager.CharacterDataFields.ChallengeUnlocked] == "Y"
-				select values[0]).ToList();
-	}
-
-	/// <summary>Every sound id that the character table names.</summary>
-	static IEnumerable<string> CharacterSounds(string table)
-	{
-		return (from line in table.Split('\n')
-				let values = line.TrimEnd('\r').Split(',')
-				where values.Length > (int)CharacterManager.CharacterDataFields.Bounce2Audio
-				from i in Enumerable.Range((int)CharacterManager.CharacterDataFields.StartAudio, 7)
-				where values[i] != string.Empty
-				select values[i]).Distinct();
+		return table.Split('\n').Select(line => line.TrimEnd('\r').Split(',')).Where(values => values.Length == Enum.GetValues(typeof(CharacterManager.CharacterDataFields)).Length).ToList();
 	}
 
 	static AudioCategory Category(string name, IEnumerable<string> ids)
@@ -185,16 +171,13 @@ public static class MainScene
 	{
 		string characterTable = ResourceText("CharacterData.txt");
 		Host.RegisterAsset("Localisation", new TextAsset(ResourceText("Localisation.txt")));
-		List<string> challengeRewards = ChallengeCharacters(characterTable);
+		List<string[]> rows = CharacterRows(characterTable);
+		List<string> challengeRewards = rows.Where(values => values[(int)CharacterManager.CharacterDataFields.ChallengeUnlocked] == "Y").Select(values => values[0]).ToList();
 
 		// Art and effects that CharacterManager loads from Resources: blank placeholders.
-		foreach (string line in characterTable.Split('\n'))
+		foreach (string[] values in rows)
 		{
-			string name = line.Split(',')[0].Trim();
-			if (name != string.Empty)
-			{
-				Host.RegisterAsset("Characters/Textures/Character_" + name, new Texture2D(4, 4) { name = "Character_" + name });
-			}
+			Host.RegisterAsset("Characters/Textures/Character_" + values[0], new Texture2D(4, 4) { name = "Character_" + values[0] });
 		}
 		Host.RegisterAsset("Characters/Meshes/Character_Default", new Mesh { name = "Character_Default" });
 		Host.RegisterAsset("Characters/PFX/Deaths/PFX_Death_Character_Default", Effect("PFX_Death_Character_Default", 1f));
@@ -210,7 +193,7 @@ public static class MainScene
 			Category("Music", new[] { "Music", "Music_Fill", "Music_StartFill" }),
 			Category("Ambience", Enumerable.Range(0, 6).Select(i => "Amb_" + i)),
 			Category("SFX", new[] { "UI_Tick", "UI_Click", "UI_Purchase", "UI_Fail", "UI_CoinFinal", "UI_CoinAdd", "Coin", "Coin_Extra", "Box_Explo", "HurdleClear", "Challenge_Fail", "Challenge_Reveal", "BitBox_Start", "BitBox_Loop", "BitBox_Stop" }),
-			Category("Characters", CharacterSounds(characterTable)),
+			Category("Characters", rows.SelectMany(values => values.Skip((int)CharacterManager.CharacterDataFields.StartAudio).Take(7)).Where(id => id != string.Empty).Distinct()),
 		};
 
 		GameObject iap = Root("IAP");
