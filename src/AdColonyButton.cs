@@ -19,15 +19,16 @@ public class AdColonyButton : MonoBehaviour {
 	
 	public void Start()
 	{
+		ConfigureZoneString();
+
+		// Greys the button out until the SDK reports a ready video for this zone.
+		OnAdAvailabilityChange(AdColony.IsVideoAvailable(zoneId), zoneId);
+		AdColony.OnAdAvailabilityChange = OnAdAvailabilityChange;
+		AdColony.OnV4VCResult = OnAdCompleted;
+
 		if (initialised == false)
 		{
-			ConfigureZoneString();
-
-			// Greys the button out until the SDK reports a ready video for this zone.
-			OnAdAvailabilityChange(false, zoneId);
 			AdColony.Configure(appVersion, appId, new string[] { zoneId });
-			AdColony.OnAdAvailabilityChange = OnAdAvailabilityChange;
-			AdColony.OnV4VCResult = OnAdCompleted;
 
 			initialised = true;
 		}

@@ -60,7 +60,7 @@ public class AdMobWrapper : MonoBehaviour
 	
 	public static InterstitialAd currentInterstitial = null;
 	private static InterstitialType currentInterstitialType;
-	private static bool currentInterstitialShowing = false;
+	public static bool currentInterstitialShowing = false;
 	
 	private static bool interstitialLoading = false;
 	private static bool interstitialLoaded = false;
@@ -109,6 +109,7 @@ public class AdMobWrapper : MonoBehaviour
 		{
 			Debug.Log("showing interstitial");
 			currentInterstitial.Show();
+			currentInterstitialShowing = true;
 			timeOfLastEORInterstitial = currentTime;
 			
 			// The callback is held until the ad closes, fails or leaves the app. KillInterstitial
@@ -144,6 +145,7 @@ public class AdMobWrapper : MonoBehaviour
 			currentInterstitial.Destroy();
 			currentInterstitial = null;
 		}
+		currentInterstitialShowing = false;
 		
 		// Flags are reset even when no ad exists, so the next call starts a fresh load.
 		interstitialLoaded = false;

@@ -206,6 +206,7 @@ public class BouncyPlayer : MonoBehaviour {
 		character.SwitchTrailPfx(false);
 
         //Submit game center score
+        socialHandler.lastScore = totalHurdlesCleared;
         if (totalHurdlesCleared > 0) {
             socialHandler.SubmitScore(totalHurdlesCleared);
         }

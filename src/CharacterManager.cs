@@ -164,10 +164,7 @@ public class CharacterManager : MonoBehaviour
                 // Challenge-Only Buttons
                 challengeButton.SetActive(character.Data.challengeUnlocked);
 
-                if (buyButton.activeSelf)
-                {
-                    buyButton.SetActive(!character.Data.challengeUnlocked);
-                }
+                buyButton.SetActive(!character.Data.challengeUnlocked);
 
                 return;
             }
@@ -340,6 +337,7 @@ public class CharacterManager : MonoBehaviour
         rewardChar.selectionButton.Enable();
         player.character.SetCharacter(rewardChar, null);
         GameManager.SelectedCharacter = rewardChar.name;
+        SelectedChar = rewardChar;
         deathPfxMaterial.mainTexture = rewardChar.texture;
 
         return rewardChar;

@@ -243,10 +243,11 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Opens the screen that ToCharacterSelect or ToChallengeSelect asked for before the reload.
-    /// Waits a frame so UIScreenManager has put up its initial screens first.
+    /// Waits two frames so UIScreenManager has made its last pass over the initial screens first.
     /// </summary>
     private IEnumerator Start()
     {
+        yield return null;
         yield return null;
 
         if (EorScreenCharacterSelect)

@@ -12,7 +12,7 @@ public class SocialHandler : MonoBehaviour
     bool authenticated = false;
     Texture2D screenshot;
     float triggerCounter = 0;
-    int lastScore = 0;
+    internal int lastScore = 0;
 
     #region android
 

@@ -51,7 +51,7 @@ public class UIButtonPause : MonoBehaviour
         // interstitial or banner ad is current.
         if (pauseStatus
             && ! isPaused
-            && AdMobWrapper.currentInterstitial == null
+            && ! AdMobWrapper.currentInterstitialShowing
             && AdMobWrapper.currentBanner == null)
         {
             TogglePause();

@@ -36,6 +36,15 @@ public class MenuTests : SceneTest
 		Assert.Equal("TOES", Label("InfoNameLabel"));
 		Assert.False(Active("InfoPriceLabel"));
 		Assert.True(Active("CoinMultiplierBadge"));
+
+		Run("drag CharacterSelectScrollView -1040");
+		RunUntil(() => PlayerCharacter.Data.name == "Pirate", 300);
+		Assert.True(Active("ChallengeButton"));
+		Assert.False(Active("BuyButton"));
+		Run("drag CharacterSelectScrollView 1560");
+		RunUntil(() => PlayerCharacter.Data.name == "Frog", 300);
+		Assert.True(Active("BuyButton"));
+		Assert.False(Active("ChallengeButton"));
 	}
 
 	[Fact]
@@ -82,6 +91,8 @@ public class MenuTests : SceneTest
 		Run("press RewardScreen ClaimFromMain");
 		Assert.True(ScreenShown("MainMenu"));
 		Assert.False(ScreenShown("BitboxOpen"));
+		StartEndless();
+		Assert.Equal(reward, PlayerCharacter.Data);
 	}
 
 	[Fact]

@@ -77,8 +77,11 @@ public class OptionsTests : SceneTest
 	{
 		GameManager.HiScore = 7;
 		ScoredRun();
+		Run("press Player RestartPressed", "press UI Play UI_EOR_To_Game");
+		RunUntil(() => { Run("tap"); return ScreenShown("EOR"); });
 		Run("press IAP TriggerScreenshotCountdown", "frames 40");
-		Assert.Contains("[share] Bouncy Bits | I bounced over 1 bits. My top is 7! #bouncybits | image 1080x1920", Output.ToString());
+		Assert.Contains("[share] Bouncy Bits | I bounced over 0 bits. My top is 7! #bouncybits | image 1080x1920", Output.ToString());
+		Assert.Single(Output.ToString().Split('\n'), line => line.StartsWith("[play] score"));
 	}
 
 	[Fact]
@@ -87,6 +90,9 @@ public class OptionsTests : SceneTest
 		GameManager.Coins = 5;
 		Run("press VideoButton OnButtonPressed", "frames 2");
 		Assert.Equal(5 + AdColony.RewardAmount, GameManager.Coins);
+		Run("press _Game Restart", "frames 3", "press VideoButton OnButtonPressed", "frames 2");
+		Assert.Equal(5 + 2 * AdColony.RewardAmount, GameManager.Coins);
+		Assert.False(GameObject.Find("VideoDisabled"));
 	}
 
 	[Fact]

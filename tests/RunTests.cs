@@ -94,12 +94,10 @@ public class RunTests : SceneTest
 		Assert.True(ScreenShown("Game"));
 		Assert.False(ScreenShown("EOR"));
 
-		Run("press _Game ToCharacterSelect", "press _Game Restart", "frames 3");
-		Assert.True(ScreenShown("CharacterSelect"));
-		Assert.False(ScreenShown("MainMenu"));
-		Run("press _Game ToChallengeSelect", "press _Game Restart", "frames 3");
-		Assert.True(ScreenShown("ChallengeSelect"));
-		Assert.False(ScreenShown("CharacterSelect"));
+		Run("press _Game ToCharacterSelect", "press _Game Restart", "frames 60");
+		Assert.Equal(new[] { "CharacterSelect" }, ShownScreens());
+		Run("press _Game ToChallengeSelect", "press _Game Restart", "frames 60");
+		Assert.Equal(new[] { "ChallengeSelect" }, ShownScreens());
 	}
 
 	[Fact]
@@ -128,6 +126,8 @@ public class RunTests : SceneTest
 	public void PauseStopsThePlayerAndBackgroundPausesTheRun()
 	{
 		StartEndless();
+		Die();
+		Run("press Player RestartPressed", "press UI Play UI_EOR_To_Game");
 		Run("frames 30", "press PauseButton TogglePause");
 		Assert.True(GameManager.Paused);
 		Assert.Equal(0, Time.timeScale);
