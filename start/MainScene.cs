@@ -14,6 +14,36 @@ public static class MainScene
 	public static readonly string[] ScreenNames = { "MainMenu", "Game", "EOR", "EORCFail", "EORCComplete", "Bitbox", "BitboxOpen", "CharacterSelect", "ChallengeSelect", "Options", "Popup", "TestPopup" };
 	public const int CharacterSelectLayer = 8;
 
+	/// <summary>
+	/// What the scene's buttons and toggles call, per object: all that `press` reaches. "Target.Method" is
+	/// a button that calls a method of another object.
+	/// </summary>
+	public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]>
+	{
+		{ "UI", new[] { "Play", "EnableScreen", "DisableScreen", "ToggleScreen" } },
+		{ "_Game", new[] { "SetEndless", "SetChallenge1", "SetChallenge2", "SetChallenge3", "StartPlayerCharacter", "StartGame", "Restart", "ToCharacterSelect", "ToChallengeSelect",
+			"SetEnvironment1", "SetEnvironment2", "SetEnvironment3", "SetEnvironment4", "SetEnvironment5", "SetEnvironment6", "RandomiseEnvironment",
+			"SetMute", "ShowPrivacy", "ShowLeaderboards", "PurchaseCharacter", "RestorePurchases" }
+			.Concat(Enum.GetNames(typeof(Localisation.Lang)).Select(l => "SetLanguage" + l)).ToArray() },
+		{ "Track", new[] { "SwapKits" } },
+		{ "Player", new[] { "RestartPressed" } },
+		{ "PauseButton", new[] { "TogglePause" } },
+		{ "Popup", new[] { "Okay", "Yes", "No" } },
+		{ "TestPopup", new[] { "DoPopupOkay", "DoPopupConfirm" } },
+		{ "MainMenu", new[] { "PurchaseRareBitBox", "PurchaseRareBitBoxPack", "PurchaseEpicBitBox", "PurchaseEpicBitBoxPack", "PurchaseCommonBitBoxPack" } },
+		{ "PlayButton", new[] { "Click" } },
+		{ "LogoButton", new[] { "Trigger" } },
+		{ "VideoButton", new[] { "OnButtonPressed" } },
+		{ "IAP", new[] { "TriggerScreenshotCountdown" } },
+		{ "CharacterButton(Clone)", new[] { "Clicked" } },
+		{ "RewardScreen", new[] { "StartReward", "ConfirmEorBitboxPurchase", "ClaimFromMain", "ClaimFromEor", "ClaimFromChallenge" } },
+		{ "ChallengeClaimButton", new[] { "RewardScreen.StartChallengeReward" } },
+		{ "ClaimButton", new[] { "Click" } },
+		{ "ClaimFromEORButton", new[] { "Click" } },
+		{ "ClaimFromMainButton", new[] { "Click" } },
+		{ "ClaimFromChallengeButton", new[] { "Click" } },
+	};
+
 	static string ResourceText(string file)
 	{
 		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", file));
@@ -105,10 +135,9 @@ public static class MainScene
 		return prefab;
 	}
 
-	static Hurdle AddHurdle(GameObject parent, string name, float x, GameObject pfx)
+	/// <summary>A hurdle: child "Body" of holder, with Hurdle and its box; Hurdle.Remove destroys the holder.</summary>
+	static Hurdle AddHurdle(GameObject holder, GameObject pfx)
 	{
-		GameObject holder = Obj(name, parent);
-		holder.transform.localPosition = new Vector3(x, 0, 0);
 		GameObject body = Obj("Body", holder);
 		Box(body, new Vector3(0, 0.5f, 0), new Vector3(0.4f, 1, 1));
 		Art(body);
@@ -181,7 +210,8 @@ public static class MainScene
 		}
 		Host.RegisterAsset("Characters/Meshes/Character_Default", new Mesh { name = "Character_Default" });
 		Host.RegisterAsset("Characters/PFX/Deaths/PFX_Death_Character_Default", Effect("PFX_Death_Character_Default", 1f));
-		GameObject puff = Effect("PFX_Puff_Default");
+		GameObject puff = Host.NewPrefab("PFX_Puff_Default");
+		puff.AddComponent<ParticleSystem>();
 		puff.AddComponent<PuffPfx>();
 		Host.RegisterAsset("Characters/PFX/Puffs/PFX_Puff_Default", puff);
 		Host.RegisterAsset("Characters/PFX/Trails/PFX_Trail_Default", Host.NewPrefab("PFX_Trail_Default"));
@@ -264,7 +294,7 @@ public static class MainScene
 		for (int d = 0; d < 3; d++)
 		{
 			GameObject hurdle = Host.NewPrefab("Hurdle_D" + (d + 1));
-			hurdle.AddComponent<FunctionalityLookup>().hurdle = AddHurdle(hurdle, "Hurdle", 0, explosion);
+			hurdle.AddComponent<FunctionalityLookup>().hurdle = AddHurdle(hurdle, explosion);
 			track.difficulties[d] = new Track.Difficulty { difficultyEndDistance = intervals[d, 0], minHurdleInterval = intervals[d, 1], maxHurdleInterval = intervals[d, 2], difficultyHurdles = new[] { hurdle } };
 		}
 		GameObject coin = PickupPrefab("Coin", Pickup.PickupType.Coin, explosion);
@@ -285,7 +315,9 @@ public static class MainScene
 			GameObject kit = KitPrefab("Kit_Challenge" + (c + 1), length);
 			for (int h = 0; h < challengeHurdles[c].Length; h++)
 			{
-				AddHurdle(kit, "Hurdle" + h, challengeHurdles[c][h], explosion);
+				GameObject holder = Obj("Hurdle" + h, kit);
+				holder.transform.localPosition = new Vector3(challengeHurdles[c][h], 0, 0);
+				AddHurdle(holder, explosion);
 			}
 			GameObject finish = Obj("FinishLine", kit);
 			finish.tag = "ChallengeFinishLine";
@@ -387,8 +419,6 @@ public static class MainScene
 		game.muteLSF = muteLabel.gameObject.AddComponent<LocalisationStringFinder>();
 		game.muteOutline = muteLabel.gameObject.AddComponent<NicerOutline>();
 		Label("PrivacyLabel", options, "PRIVACY POLICY").gameObject.AddComponent<LocalisationStringFinder>().EnglishVersion = "PRIVACY POLICY";
-		Obj("MusicOnButton", options, true).AddComponent<OnClickAudio2>();
-		Obj("MusicCategoryButton", options, true).AddComponent<SetCatagoryAudio>();
 		Obj("FPS", options, true).AddComponent<FPSDisplay>();
 		Obj("Screenshotter", options, true).AddComponent<Screenshotter>();
 
@@ -416,7 +446,9 @@ public static class MainScene
 		Label("BestLabel", eor, "BEST").gameObject.AddComponent<LocalisationStringFinder>().EnglishVersion = "BEST";
 		GameObject barObject = Obj("BitboxProgressBar", eor, true);
 		((RectTransform)barObject.transform).sizeDelta = new Vector2(400, 40);
-		barObject.AddComponent<Animator>();
+		// The bar's controller: setting `full` enters the full state.
+		Animator barAnim = barObject.AddComponent<Animator>();
+		barAnim.onSetBool = (name, value) => { if (name == "full" && value) barAnim.Play("UI_BitboxProgressBar_Full"); };
 		UIProgressBarNextBitbox bar = barObject.AddComponent<UIProgressBarNextBitbox>();
 		bar.bar = (RectTransform)Obj("Bar", barObject, true).transform;
 		bar.bar.sizeDelta = new Vector2(0, 40);
@@ -455,10 +487,15 @@ public static class MainScene
 		reward.rewardContainer.AddComponent<Animator>();
 		reward.bitboxContainer = Obj("BitboxContainer", open, true);
 		reward.buttonOpen = Obj("OpenButton", open, true);
+		// The claim buttons give the music back its volume, which the opening box took.
 		reward.buttonClaim = Obj("ClaimButton", open, true);
+		reward.buttonClaim.AddComponent<OnClickAudio2>();
 		reward.buttonClaimFromEOR = Obj("ClaimFromEORButton", open, true);
+		reward.buttonClaimFromEOR.AddComponent<OnClickAudio2>();
 		reward.buttonClaimFromMain = Obj("ClaimFromMainButton", open, true);
+		reward.buttonClaimFromMain.AddComponent<SetCatagoryAudio>();
 		reward.buttonClaimFromChallenge = Obj("ClaimFromChallengeButton", open, true);
+		reward.buttonClaimFromChallenge.AddComponent<SetCatagoryAudio>();
 		reward.buttonClaimFromChallenge.SetActive(false);
 		characters.rewardNameLabel = Label("RewardNameLabel", open);
 		bar.buttonBitboxes = rarities.Select(r => Obj("Buy" + r + "BitboxButton", barObject, true)).ToArray();
@@ -477,6 +514,7 @@ public static class MainScene
 		game.challengeEorWin.rewardNameLabel = Label("ChallengeRewardLabel", win);
 		game.challengeEorWin.characterModel = AddCharacter(Obj("ChallengeRewardModel", win));
 		game.challengeClaimButton = Obj("ChallengeClaimButton", win, true);
+		game.challengeClaimButton.SetActive(false);
 		game.challengeOkButton = Obj("ChallengeOkButton", win, true);
 		GameObject fail = screens["EORCFail"];
 		game.challengeFailLabel = Label("ChallengeFailLabel", fail);
@@ -522,7 +560,7 @@ public static class MainScene
 		characters.dirtyRaycastDir = Vector3.down;
 		characters.dirtyRaycastLength = 1000;
 		characters.dirtyRaycastLayers = 1 << CharacterSelectLayer;
-		GameObject buttonPrefab = Host.NewPrefab("CharacterButton");
+		GameObject buttonPrefab = Host.NewPrefab("CharacterButton", true);
 		buttonPrefab.AddComponent<CharacterButton>();
 		GameObject buttonModel = AddCharacter(Obj("Model", buttonPrefab)).gameObject;
 		buttonModel.layer = CharacterSelectLayer;

@@ -100,13 +100,24 @@ public static class Program
 		return go;
 	}
 
-	/// <summary>As the scene's button or toggle would: the public METHOD of one of OBJECT's components.</summary>
+	/// <summary>As the scene's button or toggle would: METHOD of one of OBJECT's components, if a button calls it (MainScene.Buttons).</summary>
 	public static void Press(string objectName, string methodName, string arg)
 	{
 		int count = arg == null ? 0 : 1;
-		foreach (Component component in Find(objectName).GetComponents<Component>())
+		GameObject go = Find(objectName);
+		string[] calls;
+		string call = MainScene.Buttons.TryGetValue(objectName.Split('#')[0], out calls) ? calls.FirstOrDefault(c => c == methodName || c.EndsWith("." + methodName)) : null;
+		if (call == null)
 		{
-			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+			throw new ArgumentException("no button of " + objectName + " calls " + methodName);
+		}
+		if (call.Contains('.'))
+		{
+			go = Find(call.Split('.')[0]);
+		}
+		foreach (Component component in go.GetComponents<Component>())
+		{
+			foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 			{
 				ParameterInfo[] parameters = method.GetParameters();
 				if (method.Name != methodName || parameters.Length != count || (count == 1 && !IsPlain(parameters[0].ParameterType)))

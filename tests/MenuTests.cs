@@ -37,7 +37,7 @@ public class MenuTests : SceneTest
 		Assert.False(Active("InfoPriceLabel"));
 		Assert.True(Active("CoinMultiplierBadge"));
 
-		Run("drag CharacterSelectScrollView -1040");
+		Run("press CharacterButton(Clone)#13 Clicked");
 		RunUntil(() => PlayerCharacter.Data.name == "Pirate", 300);
 		Assert.True(Active("ChallengeButton"));
 		Assert.False(Active("BuyButton"));
@@ -45,6 +45,8 @@ public class MenuTests : SceneTest
 		RunUntil(() => PlayerCharacter.Data.name == "Frog", 300);
 		Assert.True(Active("BuyButton"));
 		Assert.False(Active("ChallengeButton"));
+		Run("press CharacterButton(Clone)#0 Clicked");
+		RunUntil(() => GameManager.SelectedCharacter == "Billy", 300);
 	}
 
 	[Fact]
@@ -58,6 +60,13 @@ public class MenuTests : SceneTest
 		Run("press Popup Okay", "press _Game PurchaseCharacter");
 		Assert.Equal("Purchase was unsuccessful.", Label("PopupMessage"));
 		Assert.False(CharacterManager.IsOwned("char_frog"));
+		foreach (string typed in new[] { "_Game SetPurchased char_frog", "_Game set_Coins 500", "_Game GetCharacterReward Epic", "_Game ReleasePurchaseLock true" })
+		{
+			Assert.Throws<System.ArgumentException>(() => Run("press " + typed));
+		}
+		Assert.False(CharacterManager.IsOwned("char_frog"));
+		Assert.Equal(0, GameManager.Coins);
+		Assert.Equal("Purchase was unsuccessful.", Label("PopupMessage"));
 
 		IAP.answerPaid = true;
 		Run("press Popup Okay", "press _Game PurchaseCharacter");
@@ -88,7 +97,9 @@ public class MenuTests : SceneTest
 		Assert.Equal(reward, Reward.Data);
 		Assert.Equal(reward.name.ToUpper(), Label("RewardNameLabel"));
 
-		Run("press RewardScreen ClaimFromMain");
+		Assert.Equal(0f, AudioController.GetEffectiveVolume("Music"));
+		Run("press ClaimButton Click", "press RewardScreen ClaimFromMain");
+		Assert.Equal(1f, AudioController.GetEffectiveVolume("Music"));
 		Assert.True(ScreenShown("MainMenu"));
 		Assert.False(ScreenShown("BitboxOpen"));
 		StartEndless();
@@ -109,18 +120,23 @@ public class MenuTests : SceneTest
 		RunUntil(() => Active("ClaimFromEORButton"), 400);
 		Assert.Equal(CharacterManager.Rarity.Common, Reward.Data.rarity);
 		Assert.False(Active("ClaimButton"));
+		Run("press ClaimFromEORButton Click", "press RewardScreen ClaimFromEor");
+		Assert.Equal(1f, AudioController.GetEffectiveVolume("Music"));
+		Assert.True(ScreenShown("EOR"));
 	}
 
 	[Fact]
 	public void ChallengeRewardBoxShowsItsCharacter()
 	{
 		RunTests.PlayChallenge(1);
-		Run("press UI Play UI_EORCComplete_To_BitboxOpen", "press RewardScreen StartChallengeReward");
+		Run("press ChallengeClaimButton StartChallengeReward", "press UI Play UI_EORCComplete_To_BitboxOpen");
 		Assert.False(Active("ClaimFromChallengeButton"), "claim button shown before the box opens");
 		RunUntil(() => Active("ClaimFromChallengeButton"), 400);
 		Assert.Equal("Pirate", Reward.Data.name);
 		Assert.Equal("PIRATE", Label("RewardNameLabel"));
 		Assert.Equal("Pirate", GameManager.SelectedCharacter);
+		Run("press ClaimFromChallengeButton Click", "press RewardScreen ClaimFromChallenge");
+		Assert.Equal(1f, AudioController.GetEffectiveVolume("Music"));
 	}
 
 	[Fact]

@@ -98,17 +98,17 @@ public class OptionsTests : SceneTest
 	[Fact]
 	public void BannerKeptForItsTypeAndReplacedForAnother()
 	{
-		Run("press _Game ShowBanner MainMenu");
+		AdMobWrapper.ShowBanner(BannerType.MainMenu);
 		GoogleMobileAds.Api.BannerView banner = AdMobWrapper.currentBanner;
 		Assert.NotNull(banner);
 		Assert.Contains("[ads] banner YOUR_ANDROID_MAIN_MENU_BANNER_AD_UNIT_ID shown at Top", Output.ToString());
-		Run("press _Game ShowBanner MainMenu");
+		AdMobWrapper.ShowBanner(BannerType.MainMenu);
 		Assert.Same(banner, AdMobWrapper.currentBanner);
-		Run("press _Game ShowBanner PauseMenu");
+		AdMobWrapper.ShowBanner(BannerType.PauseMenu);
 		Assert.NotSame(banner, AdMobWrapper.currentBanner);
 		Assert.Contains("[ads] banner YOUR_ANDROID_MAIN_MENU_BANNER_AD_UNIT_ID destroyed", Output.ToString());
 		Assert.Contains("[ads] banner YOUR_ANDROID_PAUSE_MENU_BANNER_AD_UNIT_ID shown at Bottom", Output.ToString());
-		Run("press _Game KillBanner");
+		AdMobWrapper.KillBanner();
 		Assert.Null(AdMobWrapper.currentBanner);
 	}
 

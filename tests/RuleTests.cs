@@ -98,7 +98,9 @@ public class RuleTests : SceneTest
 		check(70, "NEXT RARE", "70/100");
 		check(120, "NEXT EPIC", "120/500");
 		CharacterManager.SetAllOwned(true);
+		int mark = Output.ToString().Length;
 		check(120, "ALL UNLOCKED!", "COMPLETE");
+		Assert.Single(Output.ToString().Substring(mark).Split('\n'), line => line.StartsWith("[audio] play UI_CoinFinal"));
 	}
 
 	[Fact]

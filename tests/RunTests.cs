@@ -65,6 +65,9 @@ public class RunTests : SceneTest
 		Assert.True(passed > 0);
 		Assert.Equal(passed.ToString(), Label("ScoreLabel"));
 		Assert.True(GameManager.Coins > 0);
+		Die();
+		Run("press Player RestartPressed", "frames 1");
+		Assert.Equal(UnityEngine.Object.FindObjectsOfType<Hurdle>().Length, Host.SceneRoots.Count(r => r.name.StartsWith("Hurdle_")));
 	}
 
 	[Fact]

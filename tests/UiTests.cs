@@ -98,13 +98,20 @@ public class UiTests : SceneTest
 		PuffPfx puff = Object.FindObjectsOfType<PuffPfx>().First();
 		float x = cam.position.x;
 		Run("frames 60");
-		Assert.True(puff == null);
+		Assert.True(puff.gameObject.activeSelf);
 		Assert.InRange(cam.position.x - x, 3f, 8f);
 		Assert.Equal(3f, cam.position.y);
 		Transform shadow = Program.Find("Shadow").transform;
 		Assert.Equal(0.1f, shadow.position.y);
 		Assert.InRange(shadow.position.x - player.position.x, -0.2f, 0.2f);
+		RunUntil(() => !puff.gameObject.activeSelf);
+		Assert.True(puff != null, "a pooled puff is kept");
+		Assert.InRange(player.position.x - puff.transform.position.x, 30f, 31f);
 		RunUntil(() => cam.position.y > 3f, 1500);
 		Assert.False(player.GetComponent<Renderer>().enabled);
+		RunUntil(() => ScreenShown("EOR"));
+		Assert.Contains(Object.FindObjectsOfType<PuffPfx>(), p => p.transform.position.x > 30);
+		Run("press Player RestartPressed", "frames 1");
+		Assert.All(Object.FindObjectsOfType<PuffPfx>(), p => Assert.InRange(p.transform.position.x, -2f, player.position.x));
 	}
 }

@@ -97,10 +97,11 @@ namespace UnityEngine
 		public bool IsName(string name) { return state == name; }
 	}
 
-	// Records the state played (then calls onPlay) and keeps parameters; no clips.
+	// Records the state played (then calls onPlay) and keeps parameters (then calls onSetBool for a bool); no clips.
 	public class Animator : Behaviour
 	{
 		public Action<string> onPlay;
+		public Action<string, bool> onSetBool;
 		public string stateName { get; private set; }
 		readonly System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
 
@@ -113,7 +114,7 @@ namespace UnityEngine
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(stateName); }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetBool(string name, bool value) { parameters[name] = value; }
+		public void SetBool(string name, bool value) { parameters[name] = value; if (onSetBool != null) onSetBool(name, value); }
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float f ? f : 0; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }

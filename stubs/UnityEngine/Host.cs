@@ -57,7 +57,7 @@ namespace UnityEngine
 
 		public static void RegisterAsset(string path, Object asset) { Engine.assets[path] = asset; }
 
-		public static GameObject NewPrefab(string name) { return new GameObject(name, false, false) { prefab = true }; }
+		public static GameObject NewPrefab(string name, bool ui = false) { return new GameObject(name, ui, false) { prefab = true }; }
 
 		// Between frames, frames = 1 means the next Frame(); during a frame, the one after it.
 		public static void Later(Action action, int frames = 1)
