@@ -156,12 +156,18 @@ public static class Program
 		ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
 	}
 
+	/// <summary>The names of the UI's active screens, in the screen manager's order.</summary>
+	public static string[] ShownScreens()
+	{
+		return GameObject.Find("/UI").GetComponent<UIScreenManager>().screens.Where(s => s.screen.activeSelf).Select(s => s.name).ToArray();
+	}
+
 	/// <summary>What the screen shows: active screens, active labels, the UI animator's state, sounds playing.</summary>
 	public static string Show()
 	{
 		GameObject ui = GameObject.Find("/UI");
 		System.Text.StringBuilder text = new System.Text.StringBuilder();
-		text.AppendLine("screens: " + string.Join(", ", ui.GetComponent<UIScreenManager>().screens.Where(s => s.screen.activeSelf).Select(s => s.name)));
+		text.AppendLine("screens: " + string.Join(", ", ShownScreens()));
 		foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>())
 		{
 			text.AppendLine("  " + label.gameObject.name + ": " + label.text);

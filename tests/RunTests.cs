@@ -98,9 +98,9 @@ public class RunTests : SceneTest
 		Assert.False(ScreenShown("EOR"));
 
 		Run("press _Game ToCharacterSelect", "press _Game Restart", "frames 60");
-		Assert.Equal(new[] { "CharacterSelect" }, ShownScreens());
+		Assert.Equal(new[] { "CharacterSelect" }, Program.ShownScreens());
 		Run("press _Game ToChallengeSelect", "press _Game Restart", "frames 60");
-		Assert.Equal(new[] { "ChallengeSelect" }, ShownScreens());
+		Assert.Equal(new[] { "ChallengeSelect" }, Program.ShownScreens());
 	}
 
 	[Fact]

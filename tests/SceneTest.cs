@@ -75,11 +75,6 @@ public abstract class SceneTest : IDisposable
 		return GameObject.Find("/UI").GetComponent<UIScreenManager>().screens.First(s => s.name == screen).screen.activeSelf;
 	}
 
-	protected static string[] ShownScreens()
-	{
-		return GameObject.Find("/UI").GetComponent<UIScreenManager>().screens.Where(s => s.screen.activeSelf).Select(s => s.name).ToArray();
-	}
-
 	/// <summary>Runs frames until the condition holds; fails past maxFrames.</summary>
 	protected static void RunUntil(Func<bool> condition, int maxFrames = 3000)
 	{
