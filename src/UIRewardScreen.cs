@@ -62,6 +62,7 @@ public class UIRewardScreen : MonoBehaviour
         {
             popupWindow.PopupOkay("ALL COLLECTED", "You already own all of the characters in this category.", () => ClosePanel());
             AudioController.Play("UI_Fail");
+            fromEOR = false;
             return;
         }
 
@@ -77,15 +78,14 @@ public class UIRewardScreen : MonoBehaviour
 			{
 				GameManager.Coins -= cost;
 
-				// From the end-of-round screen EorBitboxPurchase has already played its own
-				// transition.
-				if( ! fromEOR )
-					uiAnimator.Play("UI_Bitbox_To_BitboxOpen");
+				// The box opens from the screen it was bought on, once it is paid for.
+				uiAnimator.Play(fromEOR ? "UI_EOR_To_BitboxOpen" : "UI_Bitbox_To_BitboxOpen");
 			}
 			else
 			{
 				popupWindow.PopupOkay("FAIL", "You need more coins.", ()=> ClosePanel());
 				AudioController.Play("UI_Fail");
+				fromEOR = false;
 				return;
 			}
 		}
@@ -227,6 +227,9 @@ public class UIRewardScreen : MonoBehaviour
 		buttonOpen.SetActive(false);
 		buttonClaim.SetActive(false);
 		buttonClaimFromEOR.SetActive(false);
+		buttonClaimFromChallenge.SetActive(false);
+		fromEOR = false;
+		fromChallenge = false;
 		Destroy(currentBitbox);
 		Destroy(currentReward);
 	}
@@ -245,7 +248,6 @@ public class UIRewardScreen : MonoBehaviour
 
 	public void EorBitboxPurchase()
 	{
-		uiAnimator.Play("UI_EOR_To_BitboxOpen");
 		fromEOR	= true;
 		
 		StartReward( this.rewardType );

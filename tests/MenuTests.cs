@@ -123,6 +123,13 @@ public class MenuTests : SceneTest
 		Run("press ClaimFromEORButton Click", "press RewardScreen ClaimFromEor");
 		Assert.Equal(1f, AudioController.GetEffectiveVolume("Music"));
 		Assert.True(ScreenShown("EOR"));
+
+		// A later box from the menu opens from the menu, with the menu's claim button.
+		GameManager.Coins = 50;
+		Run("press UI Play UI_EOR_To_MainMenu", "press UI Play UI_MainMenu_To_Bitbox", "press RewardScreen StartReward Common");
+		Assert.True(ScreenShown("BitboxOpen"));
+		RunUntil(() => Active("ClaimButton"), 400);
+		Assert.False(Active("ClaimFromEORButton"));
 	}
 
 	[Fact]
@@ -137,6 +144,13 @@ public class MenuTests : SceneTest
 		Assert.Equal("Pirate", GameManager.SelectedCharacter);
 		Run("press ClaimFromChallengeButton Click", "press RewardScreen ClaimFromChallenge");
 		Assert.Equal(1f, AudioController.GetEffectiveVolume("Music"));
+		Assert.False(Active("ClaimFromChallengeButton"));
+
+		// A box bought next from the menu gets the menu's claim button.
+		GameManager.Coins = 50;
+		Run("press UI Play UI_BitboxOpen_To_Bitbox", "press RewardScreen StartReward Common");
+		RunUntil(() => Active("ClaimButton"), 400);
+		Assert.False(Active("ClaimFromChallengeButton"));
 	}
 
 	[Fact]

@@ -58,9 +58,11 @@ public class RuleTests : SceneTest
 	{
 		UIRewardScreen reward = GameObject.Find("RewardScreen").GetComponent<UIRewardScreen>();
 		GameManager.Coins = 49;
-		reward.StartReward("Common");
+		Run("press RewardScreen ConfirmEorBitboxPurchase Common", "press Popup Yes");
 		Assert.Equal("You need more coins.", Label("PopupMessage"));
 		Assert.Equal(49, GameManager.Coins);
+		Assert.False(ScreenShown("BitboxOpen"));
+		Assert.False(reward.fromEOR);
 		Run("press Popup Okay");
 
 		foreach (CharacterManager.CharacterData c in OfRarity(CharacterManager.Rarity.Common).Where(c => !c.challengeUnlocked))
@@ -68,9 +70,10 @@ public class RuleTests : SceneTest
 			CharacterManager.SetOwned(c.storeID);
 		}
 		GameManager.Coins = 100;
-		reward.StartReward("Common");
+		Run("press RewardScreen ConfirmEorBitboxPurchase Common", "press Popup Yes");
 		Assert.Equal("You already own all of the characters in this category.", Label("PopupMessage"));
 		Assert.Equal(100, GameManager.Coins);
+		Assert.False(reward.fromEOR);
 		Run("press Popup Okay");
 
 		GameManager.Coins = 10;
