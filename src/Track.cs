@@ -191,6 +191,8 @@ public class Track : MonoBehaviour{
 		}
 		else{
 			SpawnKit(nextKitPosition, false, starterFlag);
+			// Outside a challenge its kits stream out, so the next challenge lays them out again.
+			challengeKitsSpawned = false;
 		}
 		noHurdles = false;
 	}

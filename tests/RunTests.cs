@@ -113,6 +113,13 @@ public class RunTests : SceneTest
 		Assert.True(Program.Find("ChallengeClaimButton").activeSelf);
 		Assert.False(GameObject.Find("ChallengeOkButton"));
 		Assert.Equal("PIRATE", Label("ChallengeRewardLabel"));
+
+		// An endless run begun in the same scene leaves the next challenge to lay out its own kits.
+		Run("press UI Play UI_EORCComplete_To_MainMenu");
+		StartEndless();
+		Run("frames 10", "press UI Play UI_Game_To_MainMenu");
+		PlayChallenge(2);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Kit>(), k => k.transform.parent.name == "Kit_Challenge2(Clone)");
 	}
 
 	[Fact]
