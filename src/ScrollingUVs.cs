@@ -21,7 +21,7 @@ class ScrollingUVs : MonoBehaviour
         {
             if (inc.x > -1 && inc.x < 1)
             {
-                inc.x = (inc.x + deltaSpeed.x) % 1.0f;
+                inc.x = inc.x + deltaSpeed.x;
             }
             else
             {
@@ -30,7 +30,7 @@ class ScrollingUVs : MonoBehaviour
 
             if (inc.y > -1 && inc.y < 1)
             {
-                inc.y = (inc.y + deltaSpeed.y) % 1.0f;
+                inc.y = inc.y + deltaSpeed.y;
             }
             else
             {

@@ -47,7 +47,7 @@ public class UiTests : SceneTest
 		Assert.True(Active("PopupOkay") && !Active("PopupYes") && !Active("PopupNo"));
 		Run("press Popup Okay");
 		Assert.False(ScreenShown("Popup"));
-		Assert.Equal(1, Count(Output.ToString(), "YES - I GUESS IT WORKS"));
+		Assert.Equal(1, Count(Output.ToString(), "OKAY - YOU'RE DONE"));
 	}
 
 	[Fact]
@@ -85,6 +85,13 @@ public class UiTests : SceneTest
 		float x = sky.mainTextureOffset.x;
 		RunUntil(() => box.stateName == "Anim_Bitbox_Rumble", 400);
 		Assert.True(sky.mainTextureOffset.x > x);
+		ScrollingUVs scroll = Program.Find("ScrollingSky").GetComponent<ScrollingUVs>();
+		scroll.clampScroll = true;
+		scroll.speed = Vector2.one;
+		Run("frames 120");
+		Vector2 stopped = sky.mainTextureOffset;
+		Run("frames 10");
+		Assert.Equal(stopped, sky.mainTextureOffset);
 		Run("press UI Play UI_MainMenu_To_CharacterSelect", "drag CharacterSelectScrollView -250", "frames 30");
 		Assert.Equal(Program.Find("Content").transform.position.x, Program.Find("ModelContainer").transform.position.x);
 	}
