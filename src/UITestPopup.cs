@@ -15,7 +15,7 @@ public class UITestPopup : MonoBehaviour
 
 	public void DoPopupOkay()
 	{
-		popup.PopupOkay( "JOB DONE", "Just letting you know, carry on", () => YesFunction() );
+		popup.PopupOkay( "JOB DONE", "Just letting you know, carry on", () => OkayFunction() );
 	}
 
 	public void DoPopupConfirm()
