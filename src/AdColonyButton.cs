@@ -34,6 +34,15 @@ public class AdColonyButton : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy()
+	{
+		// Reports that come before the next button's Start must not reach this destroyed one.
+		if (AdColony.OnAdAvailabilityChange == OnAdAvailabilityChange)
+		{
+			AdColony.OnAdAvailabilityChange = null;
+		}
+	}
+	
 	public void ConfigureZoneString()
 	{
 		appId = "YOUR_ADCOLONY_APP_ID";
