@@ -79,9 +79,7 @@ public class Bitbox : MonoBehaviour {
 					idleOffset = RandomiseOffset();
 					anim.Play("Anim_Bitbox_Rumble");
 				}
-				// Counts fixedDeltaTime each frame rather than the frame time, so timing depends
-				// on frame rate.
-				idleCount += Time.fixedDeltaTime;
+				idleCount += Time.deltaTime;
 				//Idle Loop
 				break;
 			case(BitboxState.PreOpen):

@@ -469,7 +469,7 @@ public class BouncyPlayer : MonoBehaviour {
         // Blocked while the death countdown runs, so restart waits for the ad.
         if (deathTimer == 0)
         {
-            Destroy(deathPFXInstance);
+            ObjectPoolController.Destroy(deathPFXInstance);
             dead = false;
             Restart();
         }

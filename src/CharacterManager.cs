@@ -322,8 +322,8 @@ public class CharacterManager : MonoBehaviour
                                                         where !x.challengeUnlocked && x.rarity == rarity && !IsOwned(x.storeID) && !x.defaultUnlocked
                                                         select x);
 
-        CharacterData rewardChar = charactersOfRarity[0];
-        int i = 0;
+        int i = UnityEngine.Random.Range(0, charactersOfRarity.Count);
+        CharacterData rewardChar = charactersOfRarity[i];
 
         while (UnityEngine.Random.Range(0f, 1f) > 1f / charactersOfRarity.Count) // Hypothetically chance of picking the right char should be 1f / numCharacters
         {

@@ -71,6 +71,7 @@ public class Hurdle : MonoBehaviour
         if (player)
         {
             track.DeleteHurdles -= Remove;
+            track.ResetHurdles -= Reset;
         }
 
         cleared = true;

@@ -36,6 +36,7 @@ public class ScreenCapturer : MonoBehaviour
 
         camera.targetTexture = null;
         RenderTexture.active = null;
+        Destroy(rt);
 
         Reciever(image);
     }

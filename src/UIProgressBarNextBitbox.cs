@@ -121,7 +121,7 @@ public class UIProgressBarNextBitbox : MonoBehaviour
 
             case -1: // Nothing affordable yet
                 SwitchGreybox();
-                if (CharacterManager.CheckRarityCollected(CharacterManager.Rarity.Rare))
+                if (CharacterManager.CheckRarityCollected(CharacterManager.Rarity.Common))
                     labelBitboxType.text = Localisation.GetLocalisedString("ALL UNLOCKED!");
                 else
                     labelBitboxType.text = Localisation.GetLocalisedString("NEXT COMMON");
@@ -166,12 +166,11 @@ public class UIProgressBarNextBitbox : MonoBehaviour
                 }
                 break;
                 
-            // targetValue is left as it was here, so the bar keeps whatever target the earlier
-            // frame set.
             case 2: // Epic
                 SwitchBitboxArt(2);
                 labelBitboxType.text = Localisation.GetLocalisedString("NEXT EPIC");
                 anim.SetFloat("rarity", 2.0f);
+                targetValue = GameManager.rarityPrices[2];
                 break;
         }
 
@@ -397,7 +396,7 @@ public class UIProgressBarNextBitbox : MonoBehaviour
         
 	    if(fullBarTriggered)
 	    {
-		    anim.SetBool("full", true);
+		    anim.SetBool("full", false);
 	    }
         
 	    anim.Play("Static");

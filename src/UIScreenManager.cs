@@ -27,6 +27,7 @@ public class UIScreenManager : MonoBehaviour
         if(isInitialized)
         {
             this.enabled = false;
+            return;
         }
 
         // Enable/Disable initial screens
