@@ -123,8 +123,8 @@ public class Bitbox : MonoBehaviour {
 	    
 	    // Copies the prefab's local transform after parenting so the effect sits relative to the
 	    // box.
-	    newItem.transform.parent = parentTransform.transform;
-	    newItem.name = srcPrefab.name.ToString();
+	    newItem.transform.parent = parentTransform;
+	    newItem.name = srcPrefab.name;
 	    
 	    newItem.transform.localPosition = srcPrefab.transform.localPosition;
 	    newItem.transform.localRotation = srcPrefab.transform.localRotation;

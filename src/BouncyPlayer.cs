@@ -251,7 +251,7 @@ public class BouncyPlayer : MonoBehaviour {
             
             // Set timer
             deathTimer = deathTime;
-            deathPFXInstance = (GameObject)ObjectPoolController.Instantiate(character.Data.deathPFX, thisTrans.position, character.Data.deathPFX.transform.rotation);
+            deathPFXInstance = ObjectPoolController.Instantiate(character.Data.deathPFX, thisTrans.position, character.Data.deathPFX.transform.rotation);
             mainCam.PlayerDeath();
             dead = true;
             return;
@@ -329,7 +329,7 @@ public class BouncyPlayer : MonoBehaviour {
                             if (pickups[i] != collisionPickup)
                             {
                                 // Each replacement coin needs the track passed in before use.
-                                GameObject coinObj = (GameObject)ObjectPoolController.Instantiate(game.powBoxCoin, pickups[i].transform.position, game.powBoxCoin.transform.rotation);
+                                GameObject coinObj = ObjectPoolController.Instantiate(game.powBoxCoin, pickups[i].transform.position, game.powBoxCoin.transform.rotation);
                                 Pickup coinPickup = coinObj.GetComponentInChildren<Pickup>();
                                 if (coinPickup)
                                 {
@@ -344,7 +344,7 @@ public class BouncyPlayer : MonoBehaviour {
                         Hurdle[] hurdles = FindObjectsOfType<Hurdle>();
                         for (int i = 0; i < hurdles.Length; i++)
                         {
-                            GameObject coinObj = (GameObject)ObjectPoolController.Instantiate(game.powBoxCoin, hurdles[i].transform.position, game.powBoxCoin.transform.rotation);
+                            GameObject coinObj = ObjectPoolController.Instantiate(game.powBoxCoin, hurdles[i].transform.position, game.powBoxCoin.transform.rotation);
                             Pickup coinPickup = coinObj.GetComponentInChildren<Pickup>();
                             if (coinPickup)
                             {
@@ -414,7 +414,7 @@ public class BouncyPlayer : MonoBehaviour {
 		}
 		
 		// Bounce puffs come from the pool that Character preloads to BOUNCE_POOL_SIZE.
-		GameObject pfx = ObjectPoolController.Instantiate(character.Data.bouncePFX, thisTrans.position, character.Data.bouncePFX.transform.rotation) as GameObject;
+		GameObject pfx = ObjectPoolController.Instantiate(character.Data.bouncePFX, thisTrans.position, character.Data.bouncePFX.transform.rotation);
 		puff = pfx.GetComponent<PuffPfx>();
 		if(puff) {
             puff.InitWithTrack(track, this);

@@ -123,7 +123,7 @@ public class Character : MonoBehaviour
 			p.maxPoolSize = TRAIL_POOL_SIZE;
 			p.preloadCount = TRAIL_POOL_SIZE;
 			
-            pfxInstance = (GameObject)ObjectPoolController.Instantiate(Data.trailPFX, transform.position, transform.rotation);
+            pfxInstance = ObjectPoolController.Instantiate(Data.trailPFX, transform.position, transform.rotation);
             // Parented to the character so the trail follows it at its origin with unit scale.
             pfxInstance.transform.parent = transform;
             pfxInstance.transform.localPosition = Vector3.zero;

@@ -238,7 +238,7 @@ public class GameManager : MonoBehaviour
         // Places the challenge menu at the saved challenge's share of the range; with 3 challenge
         // kits and CurrentChallenge 1 it sits halfway between min and max. A single kit makes the
         // divisor zero.
-        challengeMenuScroller.anchoredPosition = new Vector2(Mathf.Lerp(challengeMenuMinPos, challengeMenuMaxPos, (float)CurrentChallenge / (float)(track.challengeKits.Length - 1)), challengeMenuScroller.anchoredPosition.y);
+        challengeMenuScroller.anchoredPosition = new Vector2(Mathf.Lerp(challengeMenuMinPos, challengeMenuMaxPos, (float)CurrentChallenge / (track.challengeKits.Length - 1)), challengeMenuScroller.anchoredPosition.y);
     }
 
     /// <summary>

@@ -156,10 +156,10 @@ public class Track : MonoBehaviour{
 				game.RandomiseEnvironment();
 				// The first endless kit is always entry 0 of the environment's kit list, then the
 				// gap widens by the forward shift before the environment's own first kit.
-				SpawnKit(nextKitPosition, false, environements[(int)GameManager.Environment].environmentKitPrefabs[0]);
+				SpawnKit(nextKitPosition, false, environements[GameManager.Environment].environmentKitPrefabs[0]);
 				nextKitPosition = nextKitPosition + Vector3.right * trackInterval;
 				nextKitPosition = nextKitPosition + Vector3.right * firstKitShiftForwardDist;
-				SpawnKit(nextKitPosition, false, environements[(int)GameManager.Environment].firstKitPrefab);
+				SpawnKit(nextKitPosition, false, environements[GameManager.Environment].firstKitPrefab);
 				nextKitPosition = nextKitPosition + Vector3.right * trackInterval;
 				break;
 		}
@@ -207,7 +207,7 @@ public class Track : MonoBehaviour{
 			case GameManager.GameMode.Endless:
 			case GameManager.GameMode.Menu:
 				if(!kitPrefab){
-					kitPrefab = environements[(int)GameManager.Environment].environmentKitPrefabs[Random.Range(0, environements[(int)GameManager.Environment].environmentKitPrefabs.Length)];
+					kitPrefab = environements[GameManager.Environment].environmentKitPrefabs[Random.Range(0, environements[GameManager.Environment].environmentKitPrefabs.Length)];
 				}
 
                 kitInstance = ObjectPoolController.Instantiate(kitPrefab, pos, kitPrefab.transform.rotation);
@@ -256,7 +256,7 @@ public class Track : MonoBehaviour{
 				break;
 			case GameManager.GameMode.Challenge:
                 kitInstance = ObjectPoolController.Instantiate(kitPrefab, pos, kitPrefab.transform.rotation);
-                Kit[] kits = kitInstance.GetComponentsInChildren<Kit>() as Kit[];
+                Kit[] kits = kitInstance.GetComponentsInChildren<Kit>();
                 foreach(Kit kit in kits){
 					kit.InitWithTrack(this);
 				}

@@ -342,7 +342,7 @@ public class UIProgressBarNextBitbox : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             GameObject bitboxArtGO = Instantiate(bitboxArts[i]) as GameObject;
-            bitboxArtGO.name = bitboxArts[i].name.ToString();
+            bitboxArtGO.name = bitboxArts[i].name;
             bitboxArtGO.transform.parent = bitboxArtContainers[i].transform;
             bitboxArtGO.transform.localPosition = Vector3.zero;
             bitboxArtGO.transform.localRotation = Quaternion.identity;
@@ -354,7 +354,7 @@ public class UIProgressBarNextBitbox : MonoBehaviour
 
         // Create grey bitboxGrey
         GameObject greyBoxGO = Instantiate(bitboxGrey) as GameObject;
-        greyBoxGO.name = bitboxGrey.name.ToString();
+        greyBoxGO.name = bitboxGrey.name;
         greyBoxGO.transform.parent = bitboxGreyContainer.transform;
         greyBoxGO.transform.localPosition = Vector3.zero;
         greyBoxGO.transform.localRotation = Quaternion.identity;

@@ -267,7 +267,7 @@ public class UIRewardScreen : MonoBehaviour
 	{
 		GameObject newGO			= Instantiate(srcPrefab) as GameObject;
 		newGO.transform.parent		= parentGO.transform;
-		newGO.name					= srcPrefab.name.ToString();
+		newGO.name					= srcPrefab.name;
 
 		rewardAnim.Play("Anim_Reward_Open");
 
