@@ -177,9 +177,8 @@ public class BouncyPlayer : MonoBehaviour {
     private void OnDeath()
     {
         Debug.Log("OnDeath()");
-        bool pause = false;
-        Time.timeScale = pause ? 0 : 1;
-        GameManager.Paused = pause;
+        Time.timeScale = 1;
+        GameManager.Paused = false;
 
         //Toggle EOR panels
         if (GameManager.gameMode == GameManager.GameMode.Challenge)

@@ -8,6 +8,6 @@ public class CreditAdditions : MonoBehaviour
         Text credits = gameObject.GetComponent<Text>();
 
         // Appended in Start, so the text is added once each time this component starts.
-        credits.text += ("The Android robot is reproduced or modified from work created and shared by Google and used according to terms described in the Creative Commons 3.0 Attribution License.");
+        credits.text += "The Android robot is reproduced or modified from work created and shared by Google and used according to terms described in the Creative Commons 3.0 Attribution License.";
     }
 }

@@ -291,8 +291,7 @@ public class GameManager : MonoBehaviour
         // Restores normal time before reloading, in case the scene was left slowed or stopped.
         Time.timeScale = 1f;
 
-        GameObject a = GameObject.Find("_Audio");
-        Destroy(a);
+        Destroy(GameObject.Find("_Audio"));
 
         // Reloading the scene runs Awake again, which resets gameMode to Menu and Paused to false.
         Application.LoadLevel(Application.loadedLevel);

@@ -6,8 +6,6 @@ public class IconChanger : MonoBehaviour
     public Sprite androidReplacementImage;
     private void Start()
     {
-        GameObject g = gameObject;
-        Image s = g.GetComponent<Image>();
-        s.sprite = androidReplacementImage;
+        GetComponent<Image>().sprite = androidReplacementImage;
     }
 }
