@@ -115,7 +115,7 @@ public class AdMobWrapper : MonoBehaviour
 			// The callback is held until the ad closes, fails or leaves the app. KillInterstitial
 			// runs it once and clears it.
 			interstitialCallback = cb;
-			SetEventSystemActive(false);
+			SetEnvironmentMusic(false);
 			return;
 		}
 		
@@ -127,7 +127,7 @@ public class AdMobWrapper : MonoBehaviour
 		// No ad was shown, so the caller proceeds immediately.
 		if (cb != null) cb();
 		
-		SetEventSystemActive(true);
+		SetEnvironmentMusic(true);
 	}
 	
 	public static void KillInterstitial()
@@ -140,7 +140,7 @@ public class AdMobWrapper : MonoBehaviour
 				interstitialCallback = null;
 			}
 			
-			SetEventSystemActive(true);
+			SetEnvironmentMusic(true);
 			
 			currentInterstitial.Destroy();
 			currentInterstitial = null;
@@ -276,7 +276,7 @@ public class AdMobWrapper : MonoBehaviour
 		Debug.Log("[### AdMob ###] " + message);
 	}
 	
-	private static void SetEventSystemActive(bool active)
+	private static void SetEnvironmentMusic(bool active)
 	{
 		// Receives false while an interstitial is on screen and true otherwise.
 		GameManager.SetEnvironmentMusic(active);

@@ -40,7 +40,7 @@ public class UIProgressBarNextBitbox : MonoBehaviour
 
 	public Transform pfxAffordContainer;
 	public GameObject prefabPfxAfford;
-	private ParticleSystem pfxPfxAfford;
+	private ParticleSystem pfxAfford;
 
 	public float initialFillDelay;
 
@@ -291,13 +291,13 @@ public class UIProgressBarNextBitbox : MonoBehaviour
 		// price, which SwitchBitboxArt and SwitchGreybox then read.
 		if(affordBitbox = currentValue >= GameManager.rarityPrices[0])
 		{
-			if(!pfxPfxAfford.isPlaying)
-				pfxPfxAfford.Play();
+			if(!pfxAfford.isPlaying)
+				pfxAfford.Play();
         }
 		else
 		{
-			if(pfxPfxAfford.isPlaying)
-				pfxPfxAfford.Stop();
+			if(pfxAfford.isPlaying)
+				pfxAfford.Stop();
 		}
 	}
 	/// <summary>
@@ -371,9 +371,9 @@ public class UIProgressBarNextBitbox : MonoBehaviour
 		pfxBarFill.transform.parent = pfxBarFillContainer;
 		pfxBarFill.transform.localPosition = new Vector3(0, 0, -120);
 
-		pfxPfxAfford = (Instantiate(prefabPfxAfford) as GameObject).GetComponent<ParticleSystem>();
-		pfxPfxAfford.transform.parent = pfxAffordContainer;
-		pfxPfxAfford.transform.localPosition = Vector3.zero;
+		pfxAfford = (Instantiate(prefabPfxAfford) as GameObject).GetComponent<ParticleSystem>();
+		pfxAfford.transform.parent = pfxAffordContainer;
+		pfxAfford.transform.localPosition = Vector3.zero;
 	}
 
     // Things to do at start of game in order to initialize progress bar	

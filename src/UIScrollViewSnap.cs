@@ -162,19 +162,19 @@ public class UIScrollViewSnap : UIBehaviour, IEndDragHandler /* for snapping to 
     /// </summary>
     private float NearestPoint( float f )
     {
-        float sign = Mathf.Round( f );
+        float rounded = Mathf.Round( f );
         float retValue = targetH;
 
-        float mod = Mathf.Repeat( Mathf.Abs(sign) , spacing );
+        float mod = Mathf.Repeat( Mathf.Abs(rounded) , spacing );
 
         if (mod > halfSpacing)
-            retValue = sign - ( -mod + spacing );
+            retValue = rounded - ( -mod + spacing );
 
         else if (mod < halfSpacing)
-            retValue = sign + mod;
+            retValue = rounded + mod;
 
         // this is to cover situations where the value gets to 0,
-        // eg: spacing = -130 and mod = 0 -> sign should be 0
+        // eg: spacing = -130 and mod = 0 -> rounded should be 0
         if ( float.IsNaN(retValue) )
         {
             retValue = targetH;
